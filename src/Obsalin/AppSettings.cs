@@ -2,6 +2,8 @@ namespace Obsalin;
 
 public class AppSettings
 {
+    public string Url { get; set; } = "https://www.autotrader.nl/";
+
     public string PhoneFormat { get; set; } = "";
 
     public string FilterPhoneInitial { get; set; } = "";

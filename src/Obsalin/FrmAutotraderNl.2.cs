@@ -11,11 +11,9 @@ using System.Windows.Forms;
 
 namespace Obsalin
 {
-    [ClassInterface(ClassInterfaceType.AutoDual)]
-    [ComVisible(true)]
     public partial class FrmAutotraderNl : FrmWithCallBack
     {
-        private async void scrape(bool scrapeContinue = true)
+        private async Task scrape(bool scrapeContinue = true)
         {
             int x = 0;
             DataList value1 = new DataList();

@@ -1,8 +1,13 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
-
+using System.Threading.Tasks;
 using Microsoft.Web.WebView2.Core;
+using Newtonsoft.Json;
+using Obsalin.Shared;
 using Sunny.UI;
+using WebView2.DevTools.Dom;
 
 namespace Obsalin
 {
@@ -10,6 +15,140 @@ namespace Obsalin
     [ClassInterface(ClassInterfaceType.AutoDual)]
     public partial class FrmAutotraderNl : FrmWithCallBack
     {
+        internal readonly Account Account;
+        internal AppSession Session;
+        internal WebView2DevToolsContext Driver;
+
+        private int ToolId => this.Account.Id;
+
+        private string ToolCode => this.Account.Code;
+
+        private string SessionFile => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Sessions", ToolCode + "-" + ToolId + ".json");
+
+        public FrmAutotraderNl(Account account, dynamic frmMenu)
+        {
+            InitializeComponent();
+            this.Account = account;
+            Session = File.Exists(SessionFile) ? JsonConvert.DeserializeObject<AppSession>(File.ReadAllText(SessionFile)) : new AppSession(ToolCode, this.Name, new AppSettings());
+            Session.Results.ForEach(Result.Datas.Add);
+            BtnContinue.Visible = Session.IsProcessing;
+            Session.IsProcessing = false;
+            BtnProses.Text = BaseConfig<CT>.Current.Start;
+            BtnProses.Click += (s, e) =>
+            {
+                if (Session.IsProcessing)
+                {
+                    StopScrape();
+                }
+                else
+                {
+                    _ = Start();
+                }
+            };
+            BtnContinue.Click += (s, e) => dd();
+            TimerWaiting.Tick += (s, e) => de();
+            timerSaveSetting.Tick += (s, e) => SaveSession(true);
+        }
+
+        public async Task Start()
+        {
+            if (Session.IsProcessing)
+            {
+                return;
+            }
+            Session.Category = Category.Text;
+            Session.TargetLimit = (int)LimitResults.Value;
+            Session.Page = 1;
+            Session.Targets.Clear();
+            Session.IsProcessing = true;
+            BtnProses.Text = BaseConfig<CT>.Current.Stop;
+            await OpenBrowser();
+            Browser.CoreWebView2.Navigate(Session.Cfg.Url);
+            await scrape();
+            if (Session.IsProcessing)
+            {
+                dd();
+            }
+        }
+
+        private async Task OpenBrowser()
+        {
+            if (Driver == null)
+            {
+                Waiting.Visible = true;
+                TimerWaiting.Start();
+                await Browser.EnsureCoreWebView2Async();
+                df();
+                Driver = await Browser.CoreWebView2.CreateDevToolsContextAsync();
+            }
+        }
+
+        private async void GetDetail()
+        {
+            await OpenBrowser();
+            Progres.Value = 0;
+            Progres.Maximum = Session.Targets.Count;
+            foreach (LeadTarget target in Session.Targets)
+            {
+                if (!Session.IsProcessing)
+                {
+                    break;
+                }
+                Browser.CoreWebView2.Navigate(target.Url);
+                await Task.Delay(1000 * new RandomGenerator().RandomNumber(Session.Cfg.IntervalDetailMin, Session.Cfg.IntervalDetailMax));
+                string phoneXpath = App.ProsesCode(ToolId, "");
+                if (phoneXpath.IsNullOrEmpty())
+                {
+                    phoneXpath = "//a[starts-with(@href,'tel:')]";
+                }
+                HtmlElement phoneElement = await WebView2Helper.WaitElementSafe(Driver, phoneXpath, true, 1000);
+                string phone = phoneElement == null ? "" : await phoneElement.EvaluateFunctionAsync<string>("el => el.textContent");
+                var lead = new Lead(target.ExtId, target.Name, target.Url, target.ToolCode, target.Keyword, phone);
+                int index = Result.Datas.ToList().FindIndex(l => l.ExtId == target.ExtId);
+                if (Session.Cfg.IsSaveOnlyHasPhone && phone == "")
+                {
+                    Session.JmlIgnored++;
+                }
+                else if (index < 0)
+                {
+                    Result.Datas.Add(lead);
+                    Session.JmlInsert++;
+                }
+                else
+                {
+                    Result.Datas[index] = lead;
+                    Session.JmlUpdate++;
+                }
+                di();
+            }
+            dh();
+        }
+
+        internal void SaveSession(bool isProcessing)
+        {
+            Session.IsProcessing = isProcessing;
+            Session.SetData(Result.Datas.ToList(), Session.Logs);
+            Directory.CreateDirectory(Path.GetDirectoryName(SessionFile));
+            File.WriteAllText(SessionFile, JsonConvert.SerializeObject(Session));
+        }
+
+        private void AddLog(string message, string type, bool error)
+        {
+            Session.Logs.Add(new Log(message, type, error));
+        }
+
+        private void StopScrape()
+        {
+            dh();
+        }
+
+        public void ResetCount()
+        {
+            Session.JmlInsert = 0;
+            Session.JmlUpdate = 0;
+            Session.JmlIgnored = 0;
+        }
+
         private void dd()
         {
             BtnContinue.Visible = false;

@@ -1,0 +1,1 @@
+document.write('<div class="performance"><a class="button" href="#">Car</a></div>')

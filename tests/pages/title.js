@@ -1,0 +1,1 @@
+document.write('<div class="item-status--premium"><h2>Car</h2></div>')
