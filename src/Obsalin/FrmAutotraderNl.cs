@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
+
 using Microsoft.Web.WebView2.Core;
 using Newtonsoft.Json;
 using Obsalin.Shared;
