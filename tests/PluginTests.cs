@@ -12,17 +12,18 @@ namespace Tests
     public class PluginTests
     {
         private static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
+        private static readonly string Sessions = Path.Combine(Dir, "Sessions");
         private static readonly CT Texts = BaseConfig<CT>.Current;
 
         static PluginTests()
         {
-            if (Directory.Exists(Path.Combine(Dir, "Sessions")))
+            if (Directory.Exists(Sessions))
             {
-                Directory.Delete(Path.Combine(Dir, "Sessions"), true);
+                Directory.Delete(Sessions, true);
             }
         }
 
-        private static string SessionFile(string code) => Path.Combine(Dir, "Sessions", code + "-1.json");
+        private static string SessionFile(string code) => Path.Combine(Sessions, code + "-1.json");
 
         private static string Page(string name) => new Uri(Path.Combine(Dir, "pages", name)).AbsoluteUri;
 
@@ -31,7 +32,7 @@ namespace Tests
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             if (saved != null)
             {
-                Directory.CreateDirectory(Path.Combine(Dir, "Sessions"));
+                Directory.CreateDirectory(Sessions);
                 File.WriteAllText(SessionFile(code), JsonConvert.SerializeObject(saved));
             }
             var plugin = new AppPlugin(new Account { Code = code, Id = 1 }, null);
