@@ -48,12 +48,14 @@ namespace Obsalin
                     {
                         AddLog("ﶪﶈﶕﶞﶏﶙﶎ\uFDDAﶶﶓﶉﶎ\uFDDAﶴﶕﶎ\uFDDAﶼﶕﶏﶔﶞ", "낢낅낍낄", error: true);
                         StopScrape();
+                        break;
                     }
                     x = 4;
                     foreach (WebView2.DevTools.Dom.HtmlElement el in element)
                     {
                         if (Session.Targets.Count < Session.TargetLimit)
                         {
+                            value1 = new DataList();
                             await (el).EvaluateFunctionAsync("el => el.scrollIntoView({behavior:'instant',block:'center'})");
                             x = 5;
                             if (base.IsDevelopment)
@@ -71,7 +73,7 @@ namespace Obsalin
                             {
                                 App.IsiListKode(ToolId, 201, "⋦⋄⋕⋭⋈⋒⋕⋾⋴⋓⋍", "呥呤呤吪");
                             }
-                            string listXpath2 = App.ProsesCode(ToolId, "//div[contains(@class,'item-status--premium')]/h2");
+                            string listXpath2 = App.ProsesCode(ToolId, "//div[contains(@class,'item-status--premium')]/h2/a");
                             if (listXpath2.IsNullOrEmpty()) listXpath2 = "斪斫斫日";
                             WebView2.DevTools.Dom.HtmlElement[] urlElements = await el.XPathAsync(listXpath2);
                             if (urlElements.Length > 0)
@@ -123,7 +125,7 @@ namespace Obsalin
                     string pagingXpath = App.ProsesCode(ToolId, "");
                     if (pagingXpath.IsNullOrEmpty())
                     {
-                        pagingXpath = "div.pager a.active + a";
+                        pagingXpath = "//div[contains(@class,'pager')]//a[contains(@class,'active')]/following-sibling::*[1][self::a]";
                     }
                     x = 12;
                     WebView2.DevTools.Dom.HtmlElement[] pages = await pagging.XPathAsync(pagingXpath);
