@@ -46,8 +46,8 @@ namespace Obsalin
                     _ = Start();
                 }
             };
-            BtnContinue.Click += (s, e) => dd();
-            TimerWaiting.Tick += (s, e) => de();
+            BtnContinue.Click += (s, e) => StartDetail();
+            TimerWaiting.Tick += (s, e) => HideWaiting();
             timerSaveSetting.Tick += (s, e) => SaveSession(true);
         }
 
@@ -68,7 +68,7 @@ namespace Obsalin
             await scrape();
             if (Session.IsProcessing)
             {
-                dd();
+                StartDetail();
             }
         }
 
@@ -79,7 +79,7 @@ namespace Obsalin
                 Waiting.Visible = true;
                 TimerWaiting.Start();
                 await Browser.EnsureCoreWebView2Async();
-                df();
+                ApplyFilterUrls();
                 Driver = await Browser.CoreWebView2.CreateDevToolsContextAsync();
             }
         }
@@ -120,9 +120,9 @@ namespace Obsalin
                     Result.Datas[index] = lead;
                     Session.JmlUpdate++;
                 }
-                di();
+                StepProgress();
             }
-            dh();
+            EndProcess();
         }
 
         internal void SaveSession(bool isProcessing)
@@ -140,7 +140,7 @@ namespace Obsalin
 
         private void StopScrape()
         {
-            dh();
+            EndProcess();
         }
 
         public void ResetCount()
@@ -150,7 +150,7 @@ namespace Obsalin
             Session.JmlIgnored = 0;
         }
 
-        private void dd()
+        private void StartDetail()
         {
             BtnContinue.Visible = false;
             if (Session.LastProcess == Module1.SERT("", 1904721118))
@@ -172,13 +172,13 @@ namespace Obsalin
             }
         }
 
-        private void de()
+        private void HideWaiting()
         {
             TimerWaiting.Stop();
             Waiting.Visible = false;
         }
 
-        private void df()
+        private void ApplyFilterUrls()
         {
             if (!string.IsNullOrEmpty(Session.Cfg.FilterUrls))
             {
@@ -190,7 +190,7 @@ namespace Obsalin
             }
         }
 
-        private void dh()
+        private void EndProcess()
         {
             Session.IsStopScroll = true;
             Session.IsProcessing = false;
@@ -211,7 +211,7 @@ namespace Obsalin
             SaveSession(false);
         }
 
-        private void di()
+        private void StepProgress()
         {
             Progres.Value = 1 + Progres.Value;
         }
