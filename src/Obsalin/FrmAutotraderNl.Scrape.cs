@@ -15,14 +15,14 @@ namespace Obsalin
     {
         private async Task scrape(bool scrapeContinue = true)
         {
-            int x = 0;
-            DataList value1 = new DataList();
+            int step = 0;
+            DataList item = new DataList();
             try
             {
                 while (true)
                 {
                     await Task.Delay(5000);
-                    x = 2;
+                    step = 2;
                     if (base.IsDevelopment)
                     {
                         App.IsiListKode(ToolId, 201, "HTMLPengumuman", "ᘻᘻᙡᙸᘻᘻᙵᘻᘻᙼᘦᘻᘻᙧᙤᙵᙺᘻᘺᘺᘻᘺᘺᘻᘺᘺᘻᘺᘺᘻᘺᘺ");
@@ -36,28 +36,28 @@ namespace Obsalin
                         StopScrape();
                         break;
                     }
-                    x = 3;
+                    step = 3;
                     if (base.IsDevelopment)
                     {
                         App.IsiListKode(ToolId, 201, "HTMLPengumuman", "⿈⿉⾊⾏");
                     }
                     string list = App.ProsesCode(ToolId, "//div[contains(@class,'performance')]//a[contains(@class,'button')]");
                     if (list.IsNullOrEmpty()) list = "㌛㌚㍙㍜";
-                    WebView2.DevTools.Dom.HtmlElement[] element = await listingElement.XPathAsync(list);
-                    if (element.Length == 0)
+                    WebView2.DevTools.Dom.HtmlElement[] items = await listingElement.XPathAsync(list);
+                    if (items.Length == 0)
                     {
                         AddLog("ﶪﶈﶕﶞﶏﶙﶎ\uFDDAﶶﶓﶉﶎ\uFDDAﶴﶕﶎ\uFDDAﶼﶕﶏﶔﶞ", "낢낅낍낄", error: true);
                         StopScrape();
                         break;
                     }
-                    x = 4;
-                    foreach (WebView2.DevTools.Dom.HtmlElement el in element)
+                    step = 4;
+                    foreach (WebView2.DevTools.Dom.HtmlElement el in items)
                     {
                         if (Session.Targets.Count < Session.TargetLimit)
                         {
-                            value1 = new DataList();
+                            item = new DataList();
                             await (el).EvaluateFunctionAsync("el => el.scrollIntoView({behavior:'instant',block:'center'})");
-                            x = 5;
+                            step = 5;
                             if (base.IsDevelopment)
                             {
                                 App.IsiListKode(ToolId, 201, "HTMLPengumuman", "⸷⸶⸶\u2E71⸫");
@@ -67,7 +67,7 @@ namespace Obsalin
                             WebView2.DevTools.Dom.HtmlElement[] titleElements = await el.XPathAsync(listXpath);
                             if (titleElements.Length > 0)
                             {
-                                value1.Name = await titleElements[0].EvaluateFunctionAsync<string>("", titleElements[0]);
+                                item.Name = await titleElements[0].EvaluateFunctionAsync<string>("", titleElements[0]);
                             }
                             if (base.IsDevelopment)
                             {
@@ -78,26 +78,26 @@ namespace Obsalin
                             WebView2.DevTools.Dom.HtmlElement[] urlElements = await el.XPathAsync(listXpath2);
                             if (urlElements.Length > 0)
                             {
-                                value1.Url = await urlElements[0].EvaluateFunctionAsync<string>("el => el.href", urlElements[0]);
+                                item.Url = await urlElements[0].EvaluateFunctionAsync<string>("el => el.href", urlElements[0]);
                             }
-                            x = 7;
-                            if (!string.IsNullOrEmpty(value1.Url))
+                            step = 7;
+                            if (!string.IsNullOrEmpty(item.Url))
                             {
-                                x = 8;
-                                string extId = value1.Url.Split("뵅뵕", StringSplitOptions.None).First().Split("ꖆ", StringSplitOptions.None).Last();
+                                step = 8;
+                                string extId = item.Url.Split("뵅뵕", StringSplitOptions.None).First().Split("ꖆ", StringSplitOptions.None).Last();
                                 if (Session.Targets.Where(t => t.ExtId == extId).Count() == 0)
                                 {
-                                    Session.Targets.Add(new LeadTarget(extId, value1.Name, value1.Url, ToolCode, Session.SearchKeyword));
+                                    Session.Targets.Add(new LeadTarget(extId, item.Name, item.Url, ToolCode, Session.SearchKeyword));
                                 }
                             }
                         }
                     }
-                    x = 9;
+                    step = 9;
                     if (Session.IsDebug)
                     {
-                        AddLog(string.Format("вЃЅЇтЙђПтятЙѓПтЇЎЇЏЇЌЖБтятгЗЇЗЇтЙѐПтІЃЖЃ", Session.Page, element.Length, Session.Targets.Count), "慊慭慥慬", error: true);
+                        AddLog(string.Format("вЃЅЇтЙђПтятЙѓПтЇЎЇЏЇЌЖБтятгЗЇЗЇтЙѐПтІЃЖЃ", Session.Page, items.Length, Session.Targets.Count), "慊慭慥慬", error: true);
                     }
-                    x = 10;
+                    step = 10;
                     if (base.IsDevelopment)
                     {
                         App.IsiListKode(ToolId, 201, "HTMLPengumuman", "[{\"Id\":20,\"Code\":\"N200000\",\"Urut\":20,\"Content\":null,\"Name\":\"HTMLPengumuman\",\"Description\":\"Masih Proses Masuk\"}]");
@@ -107,13 +107,13 @@ namespace Obsalin
                     {
                         linkXpath = "⸏⸏⹄⹉⹖\u2E7B⹃⹏⹎⹔⹁⹉⹎⹓⸈\u2E60⹃⹌⹁⹓⹓⸌⸇⹐⹁⹇⹅⸍⹎⹁⹖⹅\u2E7F\u2E7F⹄⹅⹓⹋⹔⹏⹐⸇⸉\u2E7D";
                     }
-                    WebView2.DevTools.Dom.HtmlElement pagging = await WebView2Helper.WaitElementSafe(Driver, linkXpath, true, 30000);
-                    if (pagging == null)
+                    WebView2.DevTools.Dom.HtmlElement paging = await WebView2Helper.WaitElementSafe(Driver, linkXpath, true, 30000);
+                    if (paging == null)
                     {
                         AddLog(BaseConfig<CT>.Current.LinkNextPageNotFound, "賷賐賘賑", error: true);
                         break;
                     }
-                    x = 11;
+                    step = 11;
                     if (!(Session.Targets.Count < Session.TargetLimit))
                     {
                         break;
@@ -127,23 +127,23 @@ namespace Obsalin
                     {
                         pagingXpath = "//div[contains(@class,'pager')]//a[contains(@class,'active')]/following-sibling::*[1][self::a]";
                     }
-                    x = 12;
-                    WebView2.DevTools.Dom.HtmlElement[] pages = await pagging.XPathAsync(pagingXpath);
+                    step = 12;
+                    WebView2.DevTools.Dom.HtmlElement[] pages = await paging.XPathAsync(pagingXpath);
                     if (pages == null || pages.Length == 0)
                     {
                         AddLog(BaseConfig<CT>.Current.LimitResults, "㊪㊍㊅㊌", error: true);
                         break;
                     }
-                    x = 13;
+                    step = 13;
                     string pageText = await pages[0].EvaluateFunctionAsync<string>("֞כ׆ׅכ֞ו֏֞փ֏ָ֔֕֏֞֕֏", pages[0]);
-                    x = 14;
+                    step = 14;
                     int nextPage = int.Parse(pageText) + 1;
                     pageText = nextPage.ToString();
                     if (base.IsDevelopment)
                     {
                         App.IsiListKode(ToolId, 201, "ᗞᗼᗭᗕᗰᗪᗭᗆᗉᗸᗾᗰᗷᗾᗗᗼᗡᗭ", "ቂቃቃሀህቃቃሟሜልሂቃቃልሷሏሃሂመልህሂሟቄመሉሔመቄቅቀቋ" + pageText + "뙋뙅똱");
                     }
-                    x = 15;
+                    step = 15;
                     string nextPageXpath = App.ProsesCode(ToolId, "");
                     if (nextPageXpath.IsNullOrEmpty())
                     {
@@ -157,10 +157,10 @@ namespace Obsalin
                             nextPageXpath = nextPageXpath.Replace(pagePlaceholder, pageText);
                         }
                     }
-                    WebView2.DevTools.Dom.HtmlElement[] nextPages = await pagging.XPathAsync(nextPageXpath ?? "");
+                    WebView2.DevTools.Dom.HtmlElement[] nextPages = await paging.XPathAsync(nextPageXpath ?? "");
                     if (nextPages.Length > 0)
                     {
-                        x = 16;
+                        step = 16;
                         await nextPages[0].EvaluateFunctionAsync("el => el.click()");
                         int num = new RandomGenerator().RandomNumber(Session.Cfg.IntervalNextPageMin, Session.Cfg.IntervalNextPageMax);
                         await Task.Delay(num * 1000);
@@ -176,9 +176,7 @@ namespace Obsalin
             }
             catch (Exception ex)
             {
-                Exception ex2 = ex;
-                int num2 = x;
-                AddLog(string.Format("{0}. Scrape Fatal Error: {1}", num2, ex2.Message), "滉滾滾滣滾", error: true);
+                AddLog(string.Format("{0}. Scrape Fatal Error: {1}", step, ex.Message), "滉滾滾滣滾", error: true);
             }
         }
     }
